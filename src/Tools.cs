@@ -83,8 +83,8 @@ namespace SimplSharpTools
             }catch {
                 return 0;
             }
-            // Accepts 1025 through 65536 inclusive; anything at or below 1024 returns 0.
-            return ((portNum < 1025 || portNum > 65536) ? 0 : 1);
+            // Accepts 1025 through 65535 inclusive; anything at or below 1024 returns 0.
+            return ((portNum < 1025 || portNum > 65535) ? 0 : 1);
         
         }
 

@@ -56,12 +56,12 @@ namespace SimplSharpTools.JsonObjects
         }
 
         /// <summary>
-        /// Returns 1 or 0 for a control signal. Throws KeyNotFoundException for a room with no
-        /// stored reply.
+        /// Compares the data of the room's last two replies. Returns 1 or 0 for a control signal.
+        /// Throws KeyNotFoundException for a room with no stored reply.
         /// </summary>
         public int HaveAvailableSourcesChanged(string roomName)
         {
-            return (states[roomName] == prevStates[roomName]) ? 0 : 1;
+            return (JsonConvert.SerializeObject(states[roomName].data) == JsonConvert.SerializeObject(prevStates[roomName].data)) ? 0 : 1;
         }
 
         /// <summary>

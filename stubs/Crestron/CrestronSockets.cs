@@ -30,7 +30,8 @@ namespace Crestron.SimplSharp.CrestronSockets
         }
 
         /// <summary>
-        /// Binds a UDP socket on address and localPort. Replies are expected from remotePort.
+        /// Binds a UDP socket on address and localPort. remotePort names the port that replies come
+        /// from; receiving does not depend on it.
         /// </summary>
         public SocketErrorCodes EnableUDPServer(string address, int localPort, int remotePort)
         {

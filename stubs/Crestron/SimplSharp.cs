@@ -11,7 +11,7 @@ namespace Crestron.SimplSharp
     {
         private readonly string text;
 
-        public SimplSharpString(string text)
+        private SimplSharpString(string text)
         {
             this.text = text;
         }

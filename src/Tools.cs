@@ -158,6 +158,8 @@ namespace SimplSharpTools
                     SetGatewayIP(receivedMessage);
                 }
             }
+            // Receive again, so a datagram that is not the reply does not end discovery.
+            server.ReceiveDataAsync(DataReceived);
         }
 
         /// <summary>

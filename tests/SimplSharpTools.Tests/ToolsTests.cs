@@ -23,9 +23,8 @@ namespace SimplSharpTools.Tests
             tools.InitialiseDiscovery();
             byte[] other = Encoding.ASCII.GetBytes("""{"service":"printer"}""");
             gateway.Send(other, other.Length, new IPEndPoint(IPAddress.Loopback, 54542));
-            bool got = handed.TryTake(out string j, 500); System.IO.File.WriteAllText("/tmp/dbg.txt", got + " " + j); Assert.False(got);
+            Assert.False(handed.TryTake(out _, 500));
 
-            tools.InitialiseDiscovery();
             tools.SendDiscoveryMulticast("where is the gateway?");
             IPEndPoint asker = null;
             Assert.Equal("where is the gateway?", Encoding.ASCII.GetString(gateway.Receive(ref asker)));

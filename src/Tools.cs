@@ -22,8 +22,7 @@ namespace SimplSharpTools
         public string GetRequestPath(string receivedJson)
         {
             JObject obj = JObject.Parse(receivedJson);
-            string requestPath = (string)obj["requestPath"];
-            return requestPath;
+            return (string)obj["requestPath"];
         }
 
         /// <summary>
@@ -40,8 +39,7 @@ namespace SimplSharpTools
                 byteArr[i] = Convert.ToByte(input[i]);
             }
             string encodedText = System.Text.Encoding.UTF8.GetString(byteArr, 0, byteArr.Length);
-            string htmlEncoded = HttpUtility.HtmlEncode(encodedText);
-            return htmlEncoded;
+            return HttpUtility.HtmlEncode(encodedText);
 
         }
         public int ValidateIPv4(string ipString)
@@ -205,8 +203,7 @@ namespace SimplSharpTools
         public string GetGatewayIP(string discoveryMsg)
         {
             JObject obj = JObject.Parse(discoveryMsg);
-            string IP = (string)obj["address"];
-            return IP;
+            return (string)obj["address"];
         }
 
         /// <summary>
@@ -215,8 +212,7 @@ namespace SimplSharpTools
         public string GetGatewayPort(string discoveryMsg)
         {
             JObject obj = JObject.Parse(discoveryMsg);
-            string Port = (string)obj["port"];
-            return Port;
+            return (string)obj["port"];
         }
 
     }

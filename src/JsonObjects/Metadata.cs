@@ -54,8 +54,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             var newMetadataRequest = new MetadataRequest(Session, Tag, Room);
-            var jsonMessage = JsonConvert.SerializeObject(newMetadataRequest);
-            return jsonMessage;
+            return JsonConvert.SerializeObject(newMetadataRequest);
         }
 
         /// <summary>

@@ -11,8 +11,7 @@ namespace SimplSharpTools.JsonObjects {
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             PinsStatusRequest theData = new PinsStatusRequest(Session, Tag, Room);
-            string theJson = JsonConvert.SerializeObject(theData);
-            return theJson;
+            return JsonConvert.SerializeObject(theData);
         }
         /// <summary>
         /// A later reply for the same room replaces the earlier one. Returns the room so the caller
@@ -63,8 +62,7 @@ namespace SimplSharpTools.JsonObjects {
         }
         public string GetRoomSelectRequest(string Session, string Tag, string Room, string MediaId) {
             RoomSelectRequest theData = new RoomSelectRequest(Session, Tag, Room, MediaId);
-            string theJson = JsonConvert.SerializeObject(theData);
-            return theJson;
+            return JsonConvert.SerializeObject(theData);
         }
 
         public class PinsStatusRequest {

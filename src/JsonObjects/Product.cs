@@ -22,8 +22,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             ProductRequest dataObject = new ProductRequest(Session, Tag, Room);
-            string message = JsonConvert.SerializeObject(dataObject);
-            return message;
+            return JsonConvert.SerializeObject(dataObject);
         }
 
         /// <summary>
@@ -65,8 +64,7 @@ namespace SimplSharpTools.JsonObjects
             // Only exactly 1 requests standby; every other value sends standby false.
             bool StandbyBool = ((StandbyInt == 1) ? true : false);
             SetStandbyRequest dataObject = new SetStandbyRequest(Session, Tag, Room, StandbyBool);
-            string message = JsonConvert.SerializeObject(dataObject);
-            return message;
+            return JsonConvert.SerializeObject(dataObject);
         }
 
         /// <summary>

@@ -53,8 +53,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             var newQueueStatusRequest = new QueueStatusRequest(Session, Tag, Room);
-            var jsonMessage = JsonConvert.SerializeObject(newQueueStatusRequest);
-            return jsonMessage;
+            return JsonConvert.SerializeObject(newQueueStatusRequest);
         }
 
         public void ResetStates()

@@ -18,15 +18,13 @@ namespace SimplSharpTools.JsonObjects
         public string GetCreateRequest(string Tag)
         {
             CreateRequest cr = new CreateRequest(Tag);
-            string returnString = JsonConvert.SerializeObject(cr);
-            return returnString;
+            return JsonConvert.SerializeObject(cr);
         }
 
         public string GetDestroyRequest(string Session, string Tag)
         {
             DestroyRequest dr = new DestroyRequest(Session, Tag);
-            string returnString = JsonConvert.SerializeObject(dr);
-            return returnString;
+            return JsonConvert.SerializeObject(dr);
         }
 
         public void StoreSessionInfo(string input)

@@ -25,9 +25,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             SourcesStatusRequest ssr = new SourcesStatusRequest(Session, Tag, Room);
-            string returnString = JsonConvert.SerializeObject(ssr);
-
-            return returnString;
+            return JsonConvert.SerializeObject(ssr);
         }
 
         /// <summary>
@@ -118,8 +116,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetSetSourceBySystemNameRequest(string Session, string Tag, string Room, string SystemName)
         {
             SetSourceBySystemNameRequest ssbsn = new SetSourceBySystemNameRequest(Session, Tag, Room, SystemName);
-            string returnString = JsonConvert.SerializeObject(ssbsn);
-            return returnString;
+            return JsonConvert.SerializeObject(ssbsn);
         }
 
         /// <summary>

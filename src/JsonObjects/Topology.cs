@@ -100,8 +100,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag)
         {
             var newTopologyRequest = new TopologyRequest(Session, Tag);
-            var jsonMessage = JsonConvert.SerializeObject(newTopologyRequest);
-            return jsonMessage;
+            return JsonConvert.SerializeObject(newTopologyRequest);
         }
 
         /// <summary>
@@ -459,15 +458,12 @@ namespace SimplSharpTools.JsonObjects
         /// </summary>
         public int GetRoomIndexFromRoomName(string roomName)
         {
-            int retVal = 0;
-
             // Returns the index of a given room name from the ListControl's Items List
             for (int i = 0; i < roomList.Count; i++)
             {
                 if (roomList[i].name == roomName)
                 {
-                    retVal = i + 1;
-                    return retVal;
+                    return i + 1;
                 }
             }
             return 100;

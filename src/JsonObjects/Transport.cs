@@ -27,9 +27,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             TransportStatusRequest tsr = new TransportStatusRequest(Session, Tag, Room);
-            string returnString = JsonConvert.SerializeObject(tsr);
-
-            return returnString;
+            return JsonConvert.SerializeObject(tsr);
         }
 
         /// <summary>
@@ -87,15 +85,13 @@ namespace SimplSharpTools.JsonObjects
         public string GetPlayRequest(string Session, string Tag, string Room)
         {
             PlayRequest pr = new PlayRequest(Session, Tag, Room);
-            string returnString = JsonConvert.SerializeObject(pr);
-            return returnString;
+            return JsonConvert.SerializeObject(pr);
         }
 
         public string GetPauseRequest(string Session, string Tag, string Room)
         {
             PauseRequest pr = new PauseRequest(Session, Tag, Room);
-            string returnString = JsonConvert.SerializeObject(pr);
-            return returnString;
+            return JsonConvert.SerializeObject(pr);
         }
 
         /// <summary>
@@ -105,8 +101,7 @@ namespace SimplSharpTools.JsonObjects
         {
             bool shuffleBool = (ShuffleInt == 1) ? true : false;
             SetShuffleRequest ssr = new SetShuffleRequest(Session, Tag, Room, shuffleBool);
-            string returnString = JsonConvert.SerializeObject(ssr);
-            return returnString;
+            return JsonConvert.SerializeObject(ssr);
         }
 
         /// <summary>
@@ -116,8 +111,7 @@ namespace SimplSharpTools.JsonObjects
         {
             bool repeatBool = (RepeatInt == 1) ? true : false;
             SetRepeatRequest srr = new SetRepeatRequest(Session, Tag, Room, repeatBool);
-            string returnString = JsonConvert.SerializeObject(srr);
-            return returnString;
+            return JsonConvert.SerializeObject(srr);
         }
 
         /// <summary>
@@ -127,8 +121,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetSkipTrackRequest(string Session, string Tag, string Room, int SkipTrack)
         {
             SkipTrackRequest sktr = new SkipTrackRequest(Session, Tag, Room, SkipTrack);
-            string returnString = JsonConvert.SerializeObject(sktr);
-            return returnString;
+            return JsonConvert.SerializeObject(sktr);
         }
 
         /// <summary>

@@ -23,8 +23,7 @@ namespace SimplSharpTools.JsonObjects
         public string GetStatusRequest(string Session, string Tag, string Room)
         {
             VolumeStatusRequest dataObject = new VolumeStatusRequest(Session, Tag, Room);
-            string message = JsonConvert.SerializeObject(dataObject);
-            return message;
+            return JsonConvert.SerializeObject(dataObject);
         }
 
         /// <summary>
@@ -76,15 +75,13 @@ namespace SimplSharpTools.JsonObjects
         public string GetSetVolRequest(string Session, string Tag, string Room, int Volume)
         {
             SetVolRequest dataObject = new SetVolRequest(Session, Tag, Room, Volume);
-            string message = JsonConvert.SerializeObject(dataObject);
-            return message;
+            return JsonConvert.SerializeObject(dataObject);
         }
 
         public string GetStepVolRequest(string Session, string Tag, string Room, int VolumeStep)
         {
             StepVolRequest dataObject = new StepVolRequest(Session, Tag, Room, VolumeStep);
-            string message = JsonConvert.SerializeObject(dataObject);
-            return message;
+            return JsonConvert.SerializeObject(dataObject);
         }
 
         public string GetSetMuteRequest(string Session, string Tag, string Room, int MuteInt)
@@ -92,8 +89,7 @@ namespace SimplSharpTools.JsonObjects
             // Only exactly 1 means mute; 0, 2 or -1 all send mute false.
             bool MuteBool = ((MuteInt == 1) ? true : false);
             SetMuteRequest dataObject = new SetMuteRequest(Session, Tag, Room, MuteBool);
-            string message = JsonConvert.SerializeObject(dataObject);
-            return message;
+            return JsonConvert.SerializeObject(dataObject);
         }
 
         /// <summary>

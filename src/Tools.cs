@@ -61,8 +61,8 @@ namespace SimplSharpTools
             {
                 try
                 {
-                    var temp = int.Parse(splitValues[i]);
-                    if (temp > 255 || temp < 0)
+                    var octet = int.Parse(splitValues[i]);
+                    if (octet > 255 || octet < 0)
                         return 0;
 
                 }

@@ -63,13 +63,13 @@ namespace SimplSharpTools.JsonObjects
         /// </summary>
         public string StoreState(string input)
         {
-            var logicState = JsonConvert.DeserializeObject<MetadataState>(input);
-            var stateKey = logicState.room;
+            var state = JsonConvert.DeserializeObject<MetadataState>(input);
+            var stateKey = state.room;
             
             if (states.ContainsKey(stateKey))
-                states[stateKey] = logicState;
+                states[stateKey] = state;
             else
-                states.Add(stateKey, logicState);
+                states.Add(stateKey, state);
             
             return stateKey;
         }

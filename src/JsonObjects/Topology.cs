@@ -236,8 +236,8 @@ namespace SimplSharpTools.JsonObjects
                 var roomName = roomStreams.ElementAt(j);
 
                 // add the stream zone name, regular indentation
-                var roomStreamEntry1 = new RoomListEntry(roomName, 1, false);
-                roomList.Add(roomStreamEntry1);
+                var roomStreamEntry = new RoomListEntry(roomName, 1, false);
+                roomList.Add(roomStreamEntry);
 
                 // A room with no listeners that is not a kustom stream gets just its own level 1
                 // entry.
@@ -270,9 +270,9 @@ namespace SimplSharpTools.JsonObjects
                         homeTheatreStreamMaster = roomName;
 
                         // add the Zone Name again, with the group indentation
-                        var roomStreamEntry2 = new RoomListEntry(roomName, 2, true);
-                        roomStreamEntry2.isRepeatedStream = true;
-                        roomList.Add(roomStreamEntry2);
+                        var repeatedStreamEntry = new RoomListEntry(roomName, 2, true);
+                        repeatedStreamEntry.isRepeatedStream = true;
+                        roomList.Add(repeatedStreamEntry);
 
                         // ...add its zones with a group indentation since it has a group of listeners
                         for (int i = 0; i < kustomStreams[roomName].Count; i++)
@@ -285,7 +285,7 @@ namespace SimplSharpTools.JsonObjects
 
                     // add the member zones to the room
 
-                    var tempKustomStreamListeners = new List<string>();
+                    var nonKustomStreamListeners = new List<string>();
 
                     // Member kustom streams are emitted first with their zones; plain members are
                     // held back and appended after, so nested groups precede single zones.
@@ -310,13 +310,13 @@ namespace SimplSharpTools.JsonObjects
 
                         }
                         else
-                            tempKustomStreamListeners.Add(zoneName);
+                            nonKustomStreamListeners.Add(zoneName);
                     }
 
                     // finally, add the remaining member zones that are not kustom streams
-                    for (int i = 0; i < tempKustomStreamListeners.Count; i++)
+                    for (int i = 0; i < nonKustomStreamListeners.Count; i++)
                     {
-                        var zoneName = tempKustomStreamListeners[i];
+                        var zoneName = nonKustomStreamListeners[i];
                         var zoneEntry = new RoomListEntry(zoneName, 2, true);
                         roomList.Add(zoneEntry);
                     }
@@ -344,11 +344,11 @@ namespace SimplSharpTools.JsonObjects
             {
                 int numListeners = 0;
                 int currentIndentationLevel = 0;
-                int index2 = index + 1;
+                int entryIndex = index + 1;
 
-                while(index2 < roomList.Count)
+                while(entryIndex < roomList.Count)
                 {
-                    int indentation = roomList[index2].indentation;
+                    int indentation = roomList[entryIndex].indentation;
 
                     // The first level 3 entry right after a level 2 entry is discounted, so each
                     // nested block of n zones adds n - 1 beyond its header; e.g. levels 2,3,3
@@ -364,7 +364,7 @@ namespace SimplSharpTools.JsonObjects
 
                     numListeners++;
 
-                    index2++;
+                    entryIndex++;
                 }
 
                 return numListeners;

@@ -105,8 +105,7 @@ namespace SimplSharpTools
             int mdnsPort = 5353;
             multicastEndpoint = new Crestron.SimplSharp.IPEndPoint(multicastAddress, mdnsPort);
 
-            // Set the local endpoint and port
-            var localAddress = IPAddress.Parse("0.0.0.0");
+            // Set the local port
             int localPort = 54542;
 
             // Create and configure the UDP server for multicast
